@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TestSubScene: MonoBehaviour
+{
+	public void GoToTestscene()
+	{
+		Application.LoadLevel("teststart");
+	}
+}
