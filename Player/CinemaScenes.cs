@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class CinemaScenes
+{
+	public static void Register()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class CrossPromotionScenes
+{
+	public static void Register(string config)
+	{
+	}
+}

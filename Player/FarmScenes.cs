@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class FarmScenes
+{
+	public static void Register()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public static class GameScenes
+{
+	public static void Register()
+	{
+	}
+}
