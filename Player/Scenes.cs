@@ -44,7 +44,7 @@ public static class Scenes
 		menu.transform.localPosition = new Vector3(10512, 384, -200);
 		main.mcSceneSelect = menu;
 		for (int i = 30; i <= 90; i += 10)
-			Kit.Clip("mc_btn" + i, menu.transform, (i - 60) * 30, 0, 100, 100, "played", "new");
+			Kit.Clip("mc_btn" + i, menu.transform, (i - 60) * 8, 0, 40, 40, "played", "new");
 		Transform pivot = Kit.Obj("pivot_sceneselect_colliders", t, 10512, 384, -250).transform;
 		Kit.Box(pivot, 800, 600);
 		string[] names = { "scene_020_BuildBoat", "scene_030_SailBoat", "scene_040_PickupHay", "scene_050_Crane", "scene_060_TractorTransport", "scene_070_PickupGroceries", "scene_080_OffloadGroceries", "scene_090_IceCream" };

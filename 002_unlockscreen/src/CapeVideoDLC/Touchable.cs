@@ -21,6 +21,7 @@ namespace CapeVideoDLC
 		private const float dragDistance = 10f;
 
 		private static int lastRoutedFrame = -1;
+		private static Touchable lastRouter;
 		private static Dictionary<int, Touchable> followed = new Dictionary<int, Touchable>();
 
 		public event TouchableEventHandler OnTouchDown;
@@ -39,12 +40,14 @@ namespace CapeVideoDLC
 			return PointOnPlane(curTouch.screenPos, curTouch.downPlanePos);
 		}
 
-		// The first touchable to get LateUpdate in a frame routes all the touches of that frame.
+		// The first touchable to get LateUpdate in a frame routes all the touches of that frame
+		// (a router that is gone, e.g. with its scene, does not count: the frame count may have started again).
 		protected void LateUpdate()
 		{
-			if (lastRoutedFrame == Time.frameCount)
+			if (lastRoutedFrame == Time.frameCount && lastRouter != null)
 				return;
 			lastRoutedFrame = Time.frameCount;
+			lastRouter = this;
 
 			foreach (Touch touch in Input.touches)
 			{
