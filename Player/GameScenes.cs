@@ -41,8 +41,8 @@ public static class GameScenes
 		};
 		build.mcBackBlocks = new FlashMovieClip[]
 		{
-			Kit.Button("mc_block_back_0", t, 300, 550, 200, 150, "enter", "float", "click"),
-			Kit.Button("mc_block_back_1", t, 724, 550, 200, 150, "enter", "float", "click")
+			Kit.Button("mc_block_back_0", t, 300, 380, 200, 150, "enter", "float", "click"),
+			Kit.Button("mc_block_back_1", t, 724, 380, 200, 150, "enter", "float", "click")
 		};
 		build.pivotTargets = new Transform[] { Kit.Obj("pivot_target_front", t, 400, 300).transform, Kit.Obj("pivot_target_back", t, 624, 300).transform };
 		build.sndMusic = Kit.Sound("snd_buildboat_music");
@@ -83,19 +83,19 @@ public static class GameScenes
 
 		sail.mcLevel = Kit.Clip("mc_level", s, 512, 1500, 1024, 3000);
 		Rigidbody levelBody = sail.mcLevel.gameObject.AddComponent<Rigidbody>();
-		levelBody.drag = 2;
+		levelBody.drag = 0.3f;
 		Transform level = sail.mcLevel.transform;
 		sail.mcLevelParts = new FlashMovieClip[] { Kit.Clip("mc_level_part_0", level, 0, -1000, 1024, 1000), Kit.Clip("mc_level_part_1", level, 0, 0, 1024, 1000) };
 		sail.mcAnimalAnims = new FlashMovieClip[]
 		{
 			Kit.Button("mc_abe_0", level, -300, -1050, 120, 120, "idle", "active"),
 			Kit.Button("mc_padde_0", level, 300, -900, 120, 120, "idle", "active"),
-			Kit.Button("mc_krok_0", level, 250, -700, 160, 100, "idle", "active"),
+			Kit.Button("mc_krok_0", level, 0, -700, 160, 100, "idle", "active"),
 			Kit.Button("mc_flodhest_0", level, -250, -350, 140, 120, "idle", "active"),
 			Kit.Button("mc_palme_0", level, 300, -250, 120, 160, "idle", "active")
 		};
-		Kit.Box(Kit.Obj("fast_stream", level, 0, -500), 300, 200).isTrigger = true;
-		sail.colliderEndZone = Kit.Box(Kit.Obj("end_zone", level, 0, -50), 3000, 100);
+		Kit.Box(Kit.Obj("fast_stream", level, 0, -500).transform, 300, 200).isTrigger = true;
+		sail.colliderEndZone = Kit.Box(Kit.Obj("end_zone", level, 0, -50).transform, 3000, 100);
 		sail.colliderEndZone.isTrigger = true;
 
 		sail.sndMusic = Kit.Sound("snd_sailboat_music");

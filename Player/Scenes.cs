@@ -49,7 +49,7 @@ public static class Scenes
 		Kit.Box(pivot, 800, 600);
 		string[] names = { "scene_020_BuildBoat", "scene_030_SailBoat", "scene_040_PickupHay", "scene_050_Crane", "scene_060_TractorTransport", "scene_070_PickupGroceries", "scene_080_OffloadGroceries", "scene_090_IceCream" };
 		for (int i = 0; i < names.Length; i++)
-			Kit.Box(Kit.Obj(names[i], pivot, (i % 4 - 1.5f) * 180, i < 4 ? 100 : -100, -10).transform, 150, 150);
+			Kit.Box(Kit.Obj(names[i], pivot, (i % 4 - 1.5f) * 180, i < 4 ? -180 : -280, -10).transform, 150, 150);
 		main.pivotSceneSelectColliders = pivot;
 		root.SetActive(true);
 	}
