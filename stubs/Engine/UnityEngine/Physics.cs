@@ -222,7 +222,7 @@ namespace UnityEngine
 					foreach (Collider other in colliders.Where(c => c.attachedRigidbody != rb))
 						if (Overlap(own.bounds, other.bounds)) now.Add(Tuple.Create(own, other));
 			foreach (Tuple<Collider, Collider> pair in now) Report(pair, contacts.Contains(pair) ? "Stay" : "Enter");
-			foreach (Tuple<Collider, Collider> pair in contacts.Where(p => !now.Contains(p)).ToList()) Report(pair, "Exit");
+			foreach (Tuple<Collider, Collider> pair in contacts.Where(p => !now.Contains(p) && p.Item1.Live && p.Item2.Live).ToList()) Report(pair, "Exit");
 			contacts = now;
 		}
 
