@@ -33,6 +33,7 @@ public class Player
 		while ((line = Console.ReadLine()) != null && player.Execute(line))
 		{
 		}
+		PlayerPrefs.Save();
 		return 0;
 	}
 
@@ -173,6 +174,8 @@ public class Player
 			if (mc != null) line += " clip=" + mc.curPlayingSequenceName + ":" + (int)mc.curFrame + (mc.isPlaying ? " playing" : "");
 			if (label != null) line += " text=" + label.text;
 			if (textMesh != null) line += " text=" + textMesh.text;
+			MeshRenderer renderer = go.GetComponent<MeshRenderer>();
+			if (renderer != null && !renderer.enabled) line += " hidden";
 			Console.WriteLine(line);
 		}
 	}

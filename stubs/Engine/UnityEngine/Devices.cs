@@ -136,6 +136,7 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 
 		Task task;
+		bool finished;
 		long received;
 		long length;
 		byte[] data;
@@ -143,7 +144,8 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public byte[] bytes { get { return data ?? new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		public bool isDone { get { return task.IsCompleted; } }
+		/// <summary>As on a device, never in the frame the download starts: the host finishes it between frames.</summary>
+		public bool isDone { get { return finished; } }
 		public float progress { get { return isDone ? 1 : (length > 0 ? (float)received / length : 0); } }
 
 		public WWW(string url)
@@ -199,7 +201,7 @@ namespace UnityEngine
 
 		internal void Wait()
 		{
-			task.Wait(TimeSpan.FromSeconds(30));
+			finished = task.Wait(TimeSpan.FromSeconds(30));
 		}
 
 		public void LoadImageIntoTexture(Texture2D texture)
