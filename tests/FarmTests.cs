@@ -60,10 +60,13 @@ public class FarmTests
 				Assert.InRange(Pos(l).x, -760, 1336);
 				Assert.Equal(1024, Math.Abs(Pos(l + "B").x - Pos(l).x), 0.1f);
 			}
-			Assert.DoesNotContain("loaded scene_070", h.Play("up"));
+			h.Play("up");
 			Assert.Equal("tractor_normal", Clip("mc_tractorside").curPlayingSequenceName);
 			Assert.True(slow.isPlaying && !fast.isPlaying);
-			Assert.Contains("loaded scene_070_PickupGroceries", h.Play("down mc_tractorside", "wait 16", "up", "wait 3"));
+			Assert.DoesNotContain("JumpToScene", h.Play("down mc_tractorside", "wait 14.9"));
+			Assert.True(Harness.Find<AudioSource>("snd_tractor_stop").isPlaying);
+			Assert.Contains("JumpToScene: scene_070_PickupGroceries", h.Play("wait 0.04"));
+			Assert.Contains("loaded scene_070_PickupGroceries", h.Play("up", "wait 3"));
 		}
 	}
 

@@ -290,7 +290,7 @@ public class OffloadGroceries : MonoBehaviour
                     		          else
                     		          {
                     		               mcAnim.play( "bunke_02" );
-                    		               
+                    		               mcAnim.addAnimationFinishCallback( "bunke_02", OnFruitStandReady );
                     		               mcAnimOverlay.play( "bunke_02" );
                     		
                     		               currentAnchors = mcAnchors2;
