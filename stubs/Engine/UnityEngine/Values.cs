@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
@@ -202,9 +201,7 @@ namespace UnityEngine
 		public static float Clamp01(float v) { return Clamp(v, 0, 1); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
-		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 	}
 
 	public static class Random
@@ -250,32 +247,24 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor,
-		WindowsEditor,
 		IPhonePlayer,
 		Android
 	}
 
 	public enum TextureFormat
 	{
-		RGBA32,
 		PVRTC_RGBA4
 	}
 
 	public enum FullScreenMovieControlMode
 	{
-		Full,
-		Minimal,
-		CancelOnInput,
-		Hidden
+		CancelOnInput
 	}
 
 	public enum FullScreenMovieScalingMode
 	{
-		None,
 		AspectFit,
-		AspectFill,
-		Fill
+		AspectFill
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
