@@ -233,7 +233,7 @@ namespace UnityEngine
 				if (child.gameObject.active) AwakeTree(child.gameObject);
 		}
 
-		internal static void StopCoroutinesUnder(GameObject go)
+		internal static void StopInactiveCoroutines()
 		{
 			routines.RemoveAll(r => !r.owner.gameObject.activeInHierarchy);
 		}

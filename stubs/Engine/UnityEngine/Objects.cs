@@ -126,7 +126,7 @@ namespace UnityEngine
 			bool wasActive = activeInHierarchy;
 			active = value;
 			if (!wasActive && activeInHierarchy) EngineHost.AwakeTree(this);
-			if (wasActive && !activeInHierarchy) EngineHost.StopCoroutinesUnder(this);
+			if (wasActive && !activeInHierarchy) EngineHost.StopInactiveCoroutines();
 		}
 
 		public static GameObject Find(string name)
