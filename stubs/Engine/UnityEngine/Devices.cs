@@ -46,16 +46,13 @@ namespace UnityEngine
 
 	public class Texture2D : Object
 	{
-		public byte[] data;
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 		}
 
-		/// <summary>No decoder here: the image's bytes are kept.</summary>
+		/// <summary>No decoder here: the image is only checked for bytes.</summary>
 		public bool LoadImage(byte[] bytes)
 		{
-			data = bytes;
 			return bytes != null && bytes.Length > 0;
 		}
 	}

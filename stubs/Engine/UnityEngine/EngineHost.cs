@@ -365,8 +365,6 @@ namespace UnityEngine
 
 		static Vector3 lastMouse;
 
-		public static bool GetMouseButtonDown(int button) { return Finger0.HasValue && Finger0.Value.phase == TouchPhase.Began; }
-		public static bool GetMouseButtonUp(int button) { return Finger0.HasValue && Finger0.Value.phase == TouchPhase.Ended; }
 		public static bool GetKey(KeyCode key) { return EngineHost.keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return EngineHost.keys.Contains(key); }
 	}

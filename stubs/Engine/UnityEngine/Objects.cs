@@ -46,11 +46,6 @@ namespace UnityEngine
 			return base.GetHashCode();
 		}
 
-		public override string ToString()
-		{
-			return name + " (" + GetType().Name + ")";
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return Cloner.Clone(original);
@@ -76,10 +71,6 @@ namespace UnityEngine
 		internal bool active = true;
 		internal bool keepOnLoad;
 		public string tag = "Untagged";
-
-		public GameObject() : this("New Game Object")
-		{
-		}
 
 		public GameObject(string name)
 		{
@@ -164,7 +155,6 @@ namespace UnityEngine
 
 		public Transform transform { get { return gameObject.transform; } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
 		public override string name
 		{
@@ -175,21 +165,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return gameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return gameObject.GetComponent(type);
-		}
-
-		public void SendMessage(string methodName, object value = null)
-		{
-			gameObject.SendMessage(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			gameObject.SendMessageUpwards(methodName, value);
 		}
 	}
 
@@ -391,7 +366,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized) continue;
+					if (f.IsInitOnly) continue;
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
@@ -407,13 +382,6 @@ namespace UnityEngine
 			{
 				Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
 				for (int i = 0; i < array.Length; i++) copy.SetValue(Remap(array.GetValue(i), map), i);
-				return copy;
-			}
-			IList list = value as IList;
-			if (list != null && value.GetType().IsGenericType)
-			{
-				IList copy = (IList)Activator.CreateInstance(value.GetType());
-				foreach (object item in list) copy.Add(Remap(item, map));
 				return copy;
 			}
 			return value;

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 384;
 		public float nearClipPlane = 0.3f;
 
@@ -114,7 +113,6 @@ namespace UnityEngine
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
 		float WorldRadius
@@ -126,13 +124,13 @@ namespace UnityEngine
 			}
 		}
 
-		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * 2 * WorldRadius); } }
+		public override Bounds bounds { get { return new Bounds(transform.position, Vector3.one * 2 * WorldRadius); } }
 
 		internal override bool Raycast(Ray ray, out float distance)
 		{
 			distance = 0;
 			float r = WorldRadius;
-			Vector3 m = ray.origin - transform.TransformPoint(center);
+			Vector3 m = ray.origin - transform.position;
 			float b = Vector3.Dot(m, ray.direction), c = Vector3.Dot(m, m) - r * r;
 			float disc = b * b - c;
 			if (r <= 0 || disc < 0) return false;
@@ -149,11 +147,10 @@ namespace UnityEngine
 		public Vector3 velocity;
 		public float mass = 1;
 		public float drag;
-		public bool isKinematic;
 
 		public void AddForce(Vector3 force)
 		{
-			if (!isKinematic) velocity += force / mass * Time.deltaTime;
+			velocity += force / mass * Time.deltaTime;
 		}
 
 		public void WakeUp()
@@ -163,9 +160,7 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		public Vector3 point;
 		public Vector3 normal;
-		public Collider thisCollider;
 		public Collider otherCollider;
 	}
 
@@ -174,7 +169,6 @@ namespace UnityEngine
 		public Collider collider;
 		public ContactPoint[] contacts;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public static class Physics
@@ -193,7 +187,7 @@ namespace UnityEngine
 			foreach (Collider c in LiveColliders())
 			{
 				float d;
-				if (c.Raycast(ray, out d)) hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
+				if (c.Raycast(ray, out d)) hits.Add(new RaycastHit { collider = c, distance = d });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
@@ -211,7 +205,7 @@ namespace UnityEngine
 			float dt = Time.deltaTime;
 			List<Collider> colliders = LiveColliders();
 			List<Rigidbody> bodies = EngineHost.objects.Where(g => !g.destroyed && g.activeInHierarchy).Select(g => g.GetComponent<Rigidbody>()).Where(rb => rb != null).ToList();
-			foreach (Rigidbody rb in bodies.Where(b => !b.isKinematic))
+			foreach (Rigidbody rb in bodies)
 			{
 				rb.velocity = rb.velocity * Math.Max(0, 1 - rb.drag * dt);
 				rb.transform.position += rb.velocity * dt;
@@ -245,7 +239,7 @@ namespace UnityEngine
 			float overlapX = Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x);
 			float overlapY = Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y);
 			Vector3 normal = overlapX < overlapY ? new Vector3(Math.Sign(a.center.x - b.center.x), 0, 0) : new Vector3(0, Math.Sign(a.center.y - b.center.y), 0);
-			ContactPoint contact = new ContactPoint { normal = normal, point = (a.center + b.center) * 0.5f, thisCollider = own, otherCollider = other };
+			ContactPoint contact = new ContactPoint { normal = normal, otherCollider = other };
 			target.SendMessage("OnCollision" + phase, new Collision { collider = other, contacts = new[] { contact } });
 		}
 	}
