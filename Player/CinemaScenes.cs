@@ -53,7 +53,6 @@ public static class CinemaScenes
 		VideoItem item = Kit.Add<VideoItem>("VideoItem", holder, 0, 0);
 		Kit.Box(item, 700, 500).center = new Vector3(0, 0, -10);
 		Transform t = item.transform;
-		item.videoDescription = "Video";
 		item.previewplane = Kit.Add<MeshRenderer>("previewplane", t, 0, 0, 5);
 		item.videoButton = Kit.Timeline("mc_videobutton", t, 0, 0, 200, 200, 4);
 		item.progressMeter = Kit.Timeline("mc_progressmeter", t, 0, -200, 300, 20, 20);

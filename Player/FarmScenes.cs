@@ -5,9 +5,6 @@ using UnityEngine;
 
 public static class FarmScenes
 {
-	/// <summary>Seconds without input before a hint plays.</summary>
-	const float HintSeconds = 5;
-
 	public static void Register()
 	{
 		EngineHost.RegisterScene("scene_060_TractorTransport", BuildTractorTransport);
@@ -56,14 +53,11 @@ public static class FarmScenes
 			Kit.Obj("pivot_wheel_small", tractor.mcTractor.transform, -100, -90).transform,
 			Kit.Obj("pivot_wheel_wagon", tractor.mcWagon.transform, 0, -75).transform
 		};
-		tractor.mcFader = Kit.Clip("mc_fader", t, 512, 384, 1024, 768);
 		tractor.mcPlane = Kit.Clip("mc_plane", t, 800, 680, 120, 60, "flying_regular");
 		tractor.sndMusic = Kit.Sound("snd_tractor_music");
 		tractor.sndTractorSlow = Kit.Add<AudioSource>("snd_tractor_slow", t, 0, 0);
 		tractor.sndTractorFast = Kit.Add<AudioSource>("snd_tractor_fast", t, 0, 0);
-		tractor.sndTractorStart = Kit.Add<AudioSource>("snd_tractor_start", t, 0, 0);
 		tractor.sndTractorStop = Kit.Add<AudioSource>("snd_tractor_stop", t, 0, 0);
-		tractor.sndTractorJump = Kit.Add<AudioSource>("snd_tractor_jump", t, 0, 0);
 		root.SetActive(true);
 	}
 
@@ -76,10 +70,9 @@ public static class FarmScenes
 		Transform t = root.transform;
 		pickup.mcAnim = Kit.Clip("mc_groceries_anim", t, 512, 384, 1024, 768, "intro_cut", "gameplay", "gameplay over");
 		pickup.mcWagon = Kit.Clip("mc_wagon", t, 820, 250, 300, 200, "wagon_full");
-		pickup.mcGlow = Kit.Clip("mc_glow", t, 512, 384, 100, 100);
 		GameObject goods = Kit.Obj("goods", t, 0, 0);
 		pickup.objDisableDuringCutScene = new GameObject[] { goods };
-		Hint hint = Kit.Hint(t, HintSeconds);
+		Hint hint = Kit.Hint(t);
 		pickup.hintPF = hint;
 		pickup.mcGoods = new FlashMovieClip[6];
 		for (int i = 0; i < 6; i++)
@@ -137,7 +130,7 @@ public static class FarmScenes
 		offload.mcGoods2 = Goods(goods, "mc_goods2_", 2);
 		offload.mcAnchors1 = Anchors(t, "anchor1_", 4, 250, 550, 150, 0);
 		offload.mcAnchors2 = Anchors(t, "anchor2_", 2, 350, 350, 200, 0);
-		Hint hint = Kit.Hint(t, HintSeconds);
+		Hint hint = Kit.Hint(t);
 		offload.hintPF = hint;
 		offload.pileAHintable = Kit.Hintable(hint, offload.mcPile1, Hintable.HintType.Drag, offload.mcAnchors1[0]);
 		offload.pileBHintable = Kit.Hintable(hint, offload.mcPile2, Hintable.HintType.HighlightOnly, null, false);
@@ -158,7 +151,7 @@ public static class FarmScenes
 		iceCream.mcAnim = Kit.Timeline("mc_icecream_anim", t, 512, 384, 1024, 768, 1400, "intro_cut", 0, "gameplay", 15, "gameplay_over", 1370);
 		iceCream.mcAnchors = Anchors(t, "anchor_", 4, 512, 250, 0, 45);
 		iceCream.mcAnchorsOutro = Anchors(t, "anchor_outro_", 4, 512, 300, 0, 45);
-		Hint hint = Kit.Hint(t, HintSeconds);
+		Hint hint = Kit.Hint(t);
 		iceCream.hintPF = hint;
 		float[] xs = { 150, 300, 724, 874 };
 		iceCream.mcScoops = new FlashMovieClip[4];

@@ -5,9 +5,6 @@ using UnityEngine;
 
 public static class GameScenes
 {
-	/// <summary>Seconds without input before a hint plays.</summary>
-	const float HintSeconds = 5;
-
 	public static void Register()
 	{
 		EngineHost.RegisterScene("scene_020_BuildBoat", BuildBuildBoat);
@@ -33,7 +30,6 @@ public static class GameScenes
 		BuildBoat build = root.AddComponent<BuildBoat>();
 		Transform t = root.transform;
 		build.mcAnim = Kit.Clip("mc_buildboat_anim", t, 512, 384, 1024, 768, "intro_cut");
-		build.mcBoat = Kit.Clip("mc_boat", t, 512, 300, 400, 200);
 		build.mcFrontBlocks = new FlashMovieClip[]
 		{
 			Kit.Button("mc_block_front_0", t, 300, 550, 200, 150, "enter", "float", "click"),
@@ -44,11 +40,10 @@ public static class GameScenes
 			Kit.Button("mc_block_back_0", t, 300, 380, 200, 150, "enter", "float", "click"),
 			Kit.Button("mc_block_back_1", t, 724, 380, 200, 150, "enter", "float", "click")
 		};
-		build.pivotTargets = new Transform[] { Kit.Obj("pivot_target_front", t, 400, 300).transform, Kit.Obj("pivot_target_back", t, 624, 300).transform };
 		build.sndMusic = Kit.Sound("snd_buildboat_music");
 		build.sndAmbience = Kit.Add<AudioSource>("snd_ambience", t, 0, 0);
 		build.sndClick = Kit.Add<AudioSource>("snd_click", t, 0, 0);
-		build.hintPF = Kit.Hint(t, HintSeconds);
+		build.hintPF = Kit.Hint(t);
 		Kit.Hintable(build.hintPF, build.mcFrontBlocks[0], Hintable.HintType.Click);
 		Kit.Hintable(build.hintPF, build.mcBackBlocks[0], Hintable.HintType.Click);
 		root.SetActive(true);
@@ -71,11 +66,10 @@ public static class GameScenes
 		sail.mcAnim = Kit.Timeline("mc_sailboat_anim", s, 512, 384, 1024, 768, 240, "intro_cut", 0, "gameplay", 210);
 		sail.mcIntro = Kit.Timeline("mc_intro", s, 512, 384, 1024, 768, 210, "intro_cut", 0);
 		sail.mcIntroBoat = Kit.Timeline("mc_intro_boat", sail.mcIntro.transform, 0, 0, 200, 150, 5);
-		sail.pivotBoatGfx = Kit.Obj("pivot_boat_gfx", boat.transform, 0, 0).transform;
 		sail.mcBoatTypes = new FlashMovieClip[4];
 		for (int i = 0; i < 4; i++)
 		{
-			sail.mcBoatTypes[i] = Kit.Clip("mc_boat_type_" + i, sail.pivotBoatGfx, 0, 0, 100, 140, "straight", "straight_left", "left", "straight_right", "right");
+			sail.mcBoatTypes[i] = Kit.Clip("mc_boat_type_" + i, boat.transform, 0, 0, 100, 140, "straight", "straight_left", "left", "straight_right", "right");
 			sail.mcBoatTypes[i].gameObject.SetActive(i == 0);
 		}
 		sail.mcBoat = sail.mcBoatTypes[0];
@@ -85,7 +79,6 @@ public static class GameScenes
 		Rigidbody levelBody = sail.mcLevel.gameObject.AddComponent<Rigidbody>();
 		levelBody.drag = 0.3f;
 		Transform level = sail.mcLevel.transform;
-		sail.mcLevelParts = new FlashMovieClip[] { Kit.Clip("mc_level_part_0", level, 0, -1000, 1024, 1000), Kit.Clip("mc_level_part_1", level, 0, 0, 1024, 1000) };
 		sail.mcAnimalAnims = new FlashMovieClip[]
 		{
 			Kit.Button("mc_abe_0", level, -300, -1050, 120, 120, "idle", "active"),
@@ -129,7 +122,7 @@ public static class GameScenes
 		hay.sndMusic = Kit.Sound("snd_pickuphay_music");
 		hay.sndHayFly = Kit.Add<AudioSource>("snd_hay_fly", t, 0, 0);
 		hay.sndHayLand = Kit.Add<AudioSource>("snd_hay_land", t, 0, 0);
-		hay.hintPF = Kit.Hint(t, HintSeconds);
+		hay.hintPF = Kit.Hint(t);
 		for (int i = 0; i < 7; i++)
 		{
 			FlashMovieClip bale = Kit.Button("mc_bale_" + i, pile.transform, 150 + i * 90, 200, 80, 60, "idle", "click");
@@ -155,8 +148,6 @@ public static class GameScenes
 		crane.mcHorse = Kit.Clip("mc_horse", t, 900, 450, 200, 150, "horse_idle", "horse_eat", "horse_eat_2");
 		crane.mcHorseBale = Kit.Clip("mc_horse_bale", t, 700, 200, 80, 60);
 		crane.mcHorseBale.gameObject.SetActive(false);
-		crane.mcGlowPile = Kit.Clip("mc_glow_pile", t, 700, 200, 220, 170);
-		crane.mcGlowCrane = Kit.Clip("mc_glow_crane", t, 300, 600, 120, 120);
 		crane.pivotBalePos = Kit.Obj("pivot_bale_pos", t, 900, 450).transform;
 		crane.pivotPilePos = Kit.Obj("pivot_pile_pos", t, 700, 200).transform;
 		Kit.Obj("HookPosUp", t, 300, 600);
@@ -178,12 +169,11 @@ public static class GameScenes
 			crane.buildItemVariationHolderList.Add(Kit.Timeline("mc_buildItem_variation_0" + (i + 1), item.transform, 0, 0, 120, 60, 6));
 		}
 		crane.sndMusic = Kit.Sound("snd_crane_music");
-		crane.sndCraneUp = Kit.Add<AudioSource>("snd_crane_up", t, 0, 0);
 		crane.sndCraneDown = Kit.Add<AudioSource>("snd_crane_down", t, 0, 0);
 		crane.sndHookHay = Kit.Add<AudioSource>("snd_hook_hay", t, 0, 0);
 		crane.sndThrowHay = Kit.Add<AudioSource>("snd_throw_hay", t, 0, 0);
 		crane.sndTractorLoop = Kit.Add<AudioSource>("snd_tractor_loop", t, 0, 0);
-		crane.hintPF = Kit.Hint(t, HintSeconds);
+		crane.hintPF = Kit.Hint(t);
 		Kit.Hintable(crane.hintPF, crane.buildItemList[0], Hintable.HintType.Click);
 		crane.CraneHintable = Kit.Hintable(crane.hintPF, hook, Hintable.HintType.Drag, hookDown, false);
 		root.SetActive(true);
