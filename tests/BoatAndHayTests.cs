@@ -2,27 +2,13 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class BoatAndHayTests
 {
 	static readonly string[] Build = { "wait 1", "tap mc_buildItem_01", "wait 1.5", "tap mc_buildItem_02", "wait 1.5" };
 	static readonly string[] Hoist = { "down HookCollider", "move 300 200", "move 300 650", "up", "wait 2" };
 	static readonly string[] Feed = { "down HayStackCollider", "move mc_horse", "up" };
-
-	static FlashMovieClip Clip(string name)
-	{
-		return Harness.Find<FlashMovieClip>(name);
-	}
-
-	static string Label(string name)
-	{
-		return Clip(name).curPlayingSequenceName;
-	}
-
-	static Vector3 Pos(string name)
-	{
-		return GameObject.Find(name).transform.position;
-	}
 
 	static bool Playing(string sound)
 	{

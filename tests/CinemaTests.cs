@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using ContentService;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class CinemaTests : IDisposable
 {
@@ -87,7 +88,7 @@ public class CinemaTests : IDisposable
 			Assert.Equal(new[] { "cat.png", "dog.png", "loco.png" }, Saved(h));
 			Assert.Equal("picture trains/loco", File.ReadAllText(Path.Combine(h.Data, "videos", "loco.png")));
 			Assert.False(GameObject.Find("mc_loading"));
-			Assert.Equal(0, (int)Harness.Find<FlashMovieClip>("mc_screenbg").curFrame);
+			Assert.Equal(0, (int)Clip("mc_screenbg").curFrame);
 		}
 	}
 
@@ -101,10 +102,10 @@ public class CinemaTests : IDisposable
 			h.Play("tap 512 384");
 			Assert.Equal(1, Button(0));
 			string output = h.Play("wait 0.3");
-			Assert.Equal("godark", Harness.Find<FlashMovieClip>("mc_darkener").curPlayingSequenceName);
+			Assert.Equal("godark", Label("mc_darkener"));
 			output += h.Play("wait 1");
 			Assert.Contains("logEvent(VideoDLC play animals)\n" + Movie(h, "cat"), output.Replace("\r", ""));
-			Assert.Equal("golight", Harness.Find<FlashMovieClip>("mc_darkener").curPlayingSequenceName);
+			Assert.Equal("golight", Label("mc_darkener"));
 			Assert.Equal(0, Button(0));
 			Assert.Equal("movie animals/cat", File.ReadAllText(Path.Combine(h.Data, "videos", "cat.mp4")));
 			Assert.Equal(3, PlayerPrefs.GetInt("VideoDLCnumVideos"));
@@ -151,7 +152,7 @@ public class CinemaTests : IDisposable
 			Assert.Contains("configuration load error", output);
 			Assert.Contains("Num videos found: 1", output);
 			Assert.Equal("512", Row());
-			Assert.Equal(0, (int)Harness.Find<FlashMovieClip>("mc_screenbg").curFrame);
+			Assert.Equal(0, (int)Clip("mc_screenbg").curFrame);
 			Assert.Contains(Movie(h, "cat"), h.Play("tap 512 384", "wait 1.5"));
 		}
 	}
@@ -204,14 +205,14 @@ public class CinemaTests : IDisposable
 			string output = h.Play("wait 0.5");
 			Assert.Contains("configuration load error", output);
 			Assert.Contains("Num videos found: 0", output);
-			Assert.Equal(1, (int)Harness.Find<FlashMovieClip>("mc_screenbg").curFrame);
+			Assert.Equal(1, (int)Clip("mc_screenbg").curFrame);
 			Assert.False(GameObject.Find("mc_loading"));
 
 			h.Start("Bootstrap", config);
 			DownloadAndQuit(h);
 			File.Delete(Path.Combine(h.Data, "videos", "cat.mp4"));
 			Assert.Contains("Num videos found: 0", h.Start("CinemaScene").Play("wait 0.5"));
-			Assert.Equal(1, (int)Harness.Find<FlashMovieClip>("mc_screenbg").curFrame);
+			Assert.Equal(1, (int)Clip("mc_screenbg").curFrame);
 		}
 	}
 

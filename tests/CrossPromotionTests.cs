@@ -2,6 +2,7 @@ using System.IO;
 using net.cape.crosspromotion.model;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class CrossPromotionTests
 {
@@ -18,7 +19,7 @@ public class CrossPromotionTests
 		string output = h.Play("tap crosspromotion_button", "wait 0.5");
 		Assert.Contains("logEvent(crosspromotion_button_pressed)", output);
 		Assert.True(CrossPromotionController.Instance.IsActive);
-		Assert.Equal("exit", Harness.Find<FlashMovieClip>("mc_tv_holder").curPlayingSequenceName);
+		Assert.Equal("exit", Label("mc_tv_holder"));
 		return Harness.Find<UILabel>("question_label").text;
 	}
 
@@ -34,7 +35,7 @@ public class CrossPromotionTests
 			Assert.Contains("OpenURL: market://search?q=pub:Example", output);
 			Assert.Contains("logEvent(crosspromotion_store_opened)", output);
 			Assert.False(CrossPromotionController.Instance.IsActive);
-			Assert.Contains(Harness.Find<FlashMovieClip>("mc_tv_holder").curPlayingSequenceName, new[] { "enter", "idle" });
+			Assert.Contains(Label("mc_tv_holder"), new[] { "enter", "idle" });
 		}
 	}
 

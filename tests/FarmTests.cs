@@ -2,21 +2,12 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class FarmTests
 {
 	static readonly string[] Scoops = { "down mc_scoop_0", "move 512 250", "up", "down mc_scoop_1", "move 512 295", "up",
 		"down mc_scoop_2", "move 512 340", "up", "down mc_scoop_3", "move 512 385", "up" };
-
-	static FlashMovieClip Clip(string name)
-	{
-		return Harness.Find<FlashMovieClip>(name);
-	}
-
-	static Vector3 Pos(string name)
-	{
-		return GameObject.Find(name).transform.position;
-	}
 
 	static void At(string name, float x, float y)
 	{
@@ -49,7 +40,7 @@ public class FarmTests
 			Assert.Equal(-80 / (2 * 3.14f * 68.5f) * 360, 2 * Math.Atan2(turned.z, turned.w) * 180 / Math.PI, 0.1);
 			AudioSource slow = Harness.Find<AudioSource>("snd_tractor_slow"), fast = Harness.Find<AudioSource>("snd_tractor_fast");
 			h.Play("down mc_tractorside");
-			Assert.Equal("tractor_fast", Clip("mc_tractorside").curPlayingSequenceName);
+			Assert.Equal("tractor_fast", Label("mc_tractorside"));
 			Assert.True(fast.isPlaying && !slow.isPlaying);
 			float near = Pos("mc_landscape_near").x;
 			h.Play("wait 0.5");
@@ -61,7 +52,7 @@ public class FarmTests
 				Assert.Equal(1024, Math.Abs(Pos(l + "B").x - Pos(l).x), 0.1f);
 			}
 			h.Play("up");
-			Assert.Equal("tractor_normal", Clip("mc_tractorside").curPlayingSequenceName);
+			Assert.Equal("tractor_normal", Label("mc_tractorside"));
 			Assert.True(slow.isPlaying && !fast.isPlaying);
 			Assert.DoesNotContain("JumpToScene", h.Play("down mc_tractorside", "wait 14.9"));
 			Assert.True(Harness.Find<AudioSource>("snd_tractor_stop").isPlaying);
@@ -77,14 +68,14 @@ public class FarmTests
 		using (Harness h = new Harness().Start("scene_070_PickupGroceries"))
 		{
 			h.Play("wait 1", "tap mc_goods_0", "tap mc_goods_0");
-			Assert.Equal("click", Clip("mc_goods_0").curPlayingSequenceName);
+			Assert.Equal("click", Label("mc_goods_0"));
 			h.Play("tap mc_goods_1", "tap mc_goods_2", "tap mc_goods_3", "tap mc_goods_4", "wait 0.6");
 			Assert.False(Clip("mc_wagon").isPlaying);
 			h.Play("tap mc_goods_5", "wait 0.6");
-			Assert.Equal("wagon_full", Clip("mc_wagon").curPlayingSequenceName);
+			Assert.Equal("wagon_full", Label("mc_wagon"));
 			h.Play("wait 0.5");
 			Assert.Null(GameObject.Find("mc_wagon"));
-			Assert.Equal("gameplay over", Clip("mc_groceries_anim").curPlayingSequenceName);
+			Assert.Equal("gameplay over", Label("mc_groceries_anim"));
 			Assert.Contains("loaded scene_080_OffloadGroceries", h.Play("wait 4"));
 		}
 	}
@@ -103,11 +94,11 @@ public class FarmTests
 			}
 			Assert.Null(GameObject.Find("mc_pile2"));
 			h.Play("wait 1");
-			Assert.Equal("enter", Clip("mc_pile2").curPlayingSequenceName);
+			Assert.Equal("enter", Label("mc_pile2"));
 			h.Play(Place(350, 350));
 			h.Play(Place(550, 350));
 			At("mc_goods2_1", 550, 350);
-			Assert.Equal("gameplay_slut", Clip("mc_offload_anim").curPlayingSequenceName);
+			Assert.Equal("gameplay_slut", Label("mc_offload_anim"));
 			Assert.Contains("loaded scene_090_IceCream", h.Play("wait 35"));
 		}
 	}
@@ -122,16 +113,16 @@ public class FarmTests
 			At("mc_goods1_0", 250, 550);
 			h.Play("move 321 550");
 			At("mc_goods1_0", 321, 550);
-			Assert.Equal("3", Clip("mc_pile1").curPlayingSequenceName);
+			Assert.Equal("3", Label("mc_pile1"));
 			h.Play("up");
 			Assert.Null(GameObject.Find("mc_goods1_0"));
-			Assert.Equal("4", Clip("mc_pile1").curPlayingSequenceName);
+			Assert.Equal("4", Label("mc_pile1"));
 			h.Play(Place(250, 550));
 			h.Play("down PileCollider", "move 260 550");
 			At("mc_goods1_1", 260, 550);
 			h.Play("up");
 			Assert.Null(GameObject.Find("mc_goods1_1"));
-			Assert.Equal("3", Clip("mc_pile1").curPlayingSequenceName);
+			Assert.Equal("3", Label("mc_pile1"));
 		}
 	}
 
@@ -148,7 +139,7 @@ public class FarmTests
 			Assert.Contains("DONE", h.Play(Scoops));
 			for (int i = 0; i < 4; i++) At("mc_scoop_" + i, 512, 250 + i * 45);
 			h.Play("wait 1.4");
-			Assert.Equal("gameplay_over", Clip("mc_icecream_anim").curPlayingSequenceName);
+			Assert.Equal("gameplay_over", Label("mc_icecream_anim"));
 			Assert.True(Clip("mc_outro_rabbit").isPlaying);
 			Assert.NotNull(GameObject.Find("confetti"));
 			At("mc_scoop_3", 512, 435);
@@ -198,11 +189,11 @@ public class FarmTests
 			At("Hint", 120, 520);
 			Assert.True(Clip("hint_highlight").isPlaying);
 			h.Play("wait 0.5");
-			Assert.Equal("tap", Clip("hint_hand").curPlayingSequenceName);
+			Assert.Equal("tap", Label("hint_hand"));
 			h.Play("wait 1");
 			Assert.False(Clip("hint_hand").isPlaying);
 			h.Play("wait 4.5");
-			Assert.Equal("appear", Clip("hint_hand").curPlayingSequenceName);
+			Assert.Equal("appear", Label("hint_hand"));
 			Assert.True(Clip("hint_hand").isPlaying);
 		}
 	}

@@ -1,13 +1,9 @@
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class GameFlowTests
 {
-	static string Clip(string name)
-	{
-		return Harness.Find<FlashMovieClip>(name).curPlayingSequenceName;
-	}
-
 	[Fact]
 	public void BootLoadsTheSplashKeepsTheSleepHandlerAndForwardsTracking()
 	{
@@ -30,23 +26,23 @@ public class GameFlowTests
 			h.Play("wait 1");
 			Assert.Contains("logEvent(Scene_010_Splash)", h.Output);
 			Assert.True(CapeAnalytics.SessionStarted());
-			FlashMovieClip anim = Harness.Find<FlashMovieClip>("mc_splash_anim");
+			FlashMovieClip anim = Clip("mc_splash_anim");
 			Assert.False(anim.isPlaying);
-			Assert.Equal("enter_first", Clip("mc_splash_anim"));
+			Assert.Equal("enter_first", Label("mc_splash_anim"));
 			h.Play("wait 1");
-			Assert.Equal("idle", Clip("mc_splash_anim"));
+			Assert.Equal("idle", Label("mc_splash_anim"));
 			h.Play("down mc_play");
-			Assert.Equal("down", Clip("mc_play"));
+			Assert.Equal("down", Label("mc_play"));
 			h.Play("up");
-			Assert.Equal("up", Clip("mc_play"));
-			Assert.Equal("end", Clip("mc_splash_anim"));
+			Assert.Equal("up", Label("mc_play"));
+			Assert.Equal("end", Label("mc_splash_anim"));
 			Assert.Contains("loaded scene_020_BuildBoat", h.Play("wait 3"));
 		}
 		using (Harness h = new Harness())
 		{
 			Main.num_playthroughs = 1;
 			h.Start("scene_010_Splash").Play("wait 0.2");
-			Assert.Equal("enter", Clip("mc_splash_anim"));
+			Assert.Equal("enter", Label("mc_splash_anim"));
 			Assert.Contains("loaded CinemaScene", h.Play("wait 1", "tap mc_tv_button", "wait 3"));
 		}
 	}
@@ -61,10 +57,10 @@ public class GameFlowTests
 			Main.main.SetPermanentMusicObject(kept);
 			Main.main.JumpToScene("scene_030_SailBoat");
 			h.Play("wait 0.2");
-			Assert.Equal("close", Clip("mc_loader"));
+			Assert.Equal("close", Label("mc_loader"));
 			Assert.False(GameObject.Find("mc_sceneselect_button"));
 			Assert.Contains("loaded scene_030_SailBoat", h.Play("wait 0.5"));
-			Assert.Equal("open", Clip("mc_loader"));
+			Assert.Equal("open", Label("mc_loader"));
 			Assert.True(kept);
 			Assert.True(GameObject.Find("mc_sceneselect_button"));
 			Assert.Equal("scene_030_SailBoat", Main.currentScene);
@@ -87,13 +83,13 @@ public class GameFlowTests
 		{
 			PlayerPrefs.SetInt("scene_050_Crane", 1);
 			h.Play("tap mc_play", "wait 3", "tap mc_sceneselect_button", "wait 0.6");
-			Assert.Equal(1, (int)Harness.Find<FlashMovieClip>("mc_btn30").curFrame);
-			Assert.Equal(0, (int)Harness.Find<FlashMovieClip>("mc_btn50").curFrame);
+			Assert.Equal(1, (int)Clip("mc_btn30").curFrame);
+			Assert.Equal(0, (int)Clip("mc_btn50").curFrame);
 			Assert.DoesNotContain("JumpToScene", h.Play("tap scene_030_SailBoat", "wait 0.2"));
 			Assert.True(GameObject.Find("pivot_sceneselect_colliders"));
 			h.Play("tap 20 20");
 			Assert.False(GameObject.Find("pivot_sceneselect_colliders"));
-			Assert.Equal("exit", Clip("mc_sceneselect"));
+			Assert.Equal("exit", Label("mc_sceneselect"));
 
 			h.Play("wait 0.6", "tap mc_sceneselect_button", "wait 0.6", "tap pivot_sceneselect_colliders");
 			Assert.False(GameObject.Find("pivot_sceneselect_colliders"));
@@ -109,10 +105,10 @@ public class GameFlowTests
 			h.Play("wait 1");
 			Main.main.JumpToScene("CinemaScene");
 			h.Play("wait 2");
-			Assert.Equal("appear", Clip("mc_backarrow"));
+			Assert.Equal("appear", Label("mc_backarrow"));
 			Assert.False(GameObject.Find("mc_sceneselect_button"));
 			Assert.Contains("loaded scene_010_Splash", h.Play("tap mc_backarrow", "wait 2"));
-			Assert.Equal("disappear", Clip("mc_backarrow"));
+			Assert.Equal("disappear", Label("mc_backarrow"));
 		}
 	}
 
@@ -122,18 +118,18 @@ public class GameFlowTests
 		using (Harness h = new Harness().Start("Bootstrap"))
 		{
 			h.Play("wait 3", "tap mc_splash_bird");
-			Assert.Equal("click", Clip("mc_splash_bird"));
+			Assert.Equal("click", Label("mc_splash_bird"));
 			Assert.True(GameObject.Find("snd_bird").GetComponent<AudioSource>().isPlaying);
 			h.Play("wait 1");
-			FlashMovieClip bird = Harness.Find<FlashMovieClip>("mc_splash_bird");
+			FlashMovieClip bird = Clip("mc_splash_bird");
 			Assert.Equal("idle", bird.curPlayingSequenceName);
 			Assert.True(bird.isPlaying);
 
 			h.Play("tap crosspromotion_button", "tap mc_splash_bird");
 			Assert.Equal("idle", bird.curPlayingSequenceName);
-			Assert.NotEqual("end", Clip("mc_splash_anim"));
+			Assert.NotEqual("end", Label("mc_splash_anim"));
 			h.Play("tap mc_play");
-			Assert.NotEqual("end", Clip("mc_splash_anim"));
+			Assert.NotEqual("end", Label("mc_splash_anim"));
 		}
 	}
 

@@ -42,6 +42,21 @@ public class Harness : IDisposable
 		return GameObject.Find(name).GetComponent<T>();
 	}
 
+	public static FlashMovieClip Clip(string name)
+	{
+		return Find<FlashMovieClip>(name);
+	}
+
+	public static string Label(string name)
+	{
+		return Clip(name).curPlayingSequenceName;
+	}
+
+	public static Vector3 Pos(string name)
+	{
+		return GameObject.Find(name).transform.position;
+	}
+
 	public void Dispose()
 	{
 		Console.SetOut(console);
