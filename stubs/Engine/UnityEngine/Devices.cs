@@ -127,7 +127,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A download: http and https through HttpClient, plain paths and file:// from disk. The host waits for it between frames.</summary>
+	/// <summary>A download: http and https through HttpClient, plain paths and file:// from disk. It runs while frames go on.</summary>
 	public class WWW : YieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
@@ -141,7 +141,7 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public byte[] bytes { get { return data ?? new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		/// <summary>As on a device, never in the frame the download starts: the host finishes it between frames.</summary>
+		/// <summary>As on a device, never in the frame the download starts.</summary>
 		public bool isDone { get { return finished; } }
 		public float progress { get { return isDone ? 1 : (length > 0 ? (float)received / length : 0); } }
 
@@ -196,9 +196,10 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The host waits at most one frame's time for the download in each frame.</summary>
 		internal void Wait()
 		{
-			finished = task.Wait(TimeSpan.FromSeconds(30));
+			finished = task.Wait(TimeSpan.FromSeconds(EngineHost.FrameTime));
 		}
 
 		public void LoadImageIntoTexture(Texture2D texture)
