@@ -71,6 +71,7 @@ namespace ContentService
 				path = path.Substring(0, query);
 			// the game asks for the video info with a double slash
 			string[] parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
+			string[] video;
 
 			if (path == PromotionListPath)
 			{
@@ -82,9 +83,8 @@ namespace ContentService
 				var content = Videos(parts[5]).Select(v => new { Id = VideoId(parts[5], v) });
 				Send(context, "application/json", JsonSerializer.Serialize(new { Content = content }));
 			}
-			else if (parts.Length == 4 && parts[0] == "mediaplayer" && parts[1] == "api" && parts[2] == "video.xml" && FindVideo(parts[3]) != null)
+			else if (parts.Length == 4 && parts[0] == "mediaplayer" && parts[1] == "api" && parts[2] == "video.xml" && (video = FindVideo(parts[3])) != null)
 			{
-				string[] video = FindVideo(parts[3]);
 				string url = baseUrl + "/files/" + Uri.EscapeDataString(video[0]) + "/" + Uri.EscapeDataString(video[1]);
 				XElement info = new XElement("video", new XAttribute("id", parts[3]),
 					new XElement("preview", url + ".png"),
