@@ -199,7 +199,8 @@ public class BoatAndHayTests
 		}
 	}
 
-	/// <summary>The crane's frame follows the hook's screen y down (1..28) and up (29..59); a hook released past frame 47 rises on its own.</summary>
+	/// <summary>The crane's frame follows the hook's screen y down (1..28) and up (29..59); a hook released past frame 47 rises on its own;
+	/// on a bigger screen the idle nudge takes the hook's collider back up to the hook's top.</summary>
 	[Fact]
 	public void CraneFrameFollowsTheHookAndARaisedHookFinishesAlone()
 	{
@@ -223,6 +224,25 @@ public class BoatAndHayTests
 			Assert.Equal("throw", Label("mc_boys"));
 			Assert.Contains("bale delivered", h.Play("wait 1.5"));
 			Assert.Equal("1", Label("mc_stack_up"));
+		}
+		Screen.width = 2048;
+		Screen.height = 1536;
+		try
+		{
+			using (Harness h = new Harness().Start("scene_050_Crane"))
+			{
+				h.Play(Build);
+				h.Play("down HookCollider", "move 600 950", "up");
+				Assert.Equal(10, (int)Clip("mc_crane").curFrame);
+				h.Play("wait 11");
+				Assert.Equal(0, (int)Clip("mc_crane").curFrame);
+				Assert.Equal(Pos("HookPosUp").y, Pos("HookCollider").y, 0.5f);
+			}
+		}
+		finally
+		{
+			Screen.width = 1024;
+			Screen.height = 768;
 		}
 	}
 
@@ -248,9 +268,9 @@ public class BoatAndHayTests
 		}
 	}
 
-	/// <summary>With the pile empty the crane goes to 060 after 5 s; a last bale fed goes on when the horse is done, a second one 1.5 s later.</summary>
+	/// <summary>A last bale held on the hook keeps the crane waiting until it is delivered; a last bale fed goes on when the horse is done, a second one 1.5 s later.</summary>
 	[Fact]
-	public void CraneLeavesFiveSecondsAfterThePileEmptiesOrAfterTheLastFeed()
+	public void CraneWaitsForTheLastHookedBaleAndLeavesAfterTheLastFeed()
 	{
 		foreach (bool feedLast in new[] { false, true })
 		{
@@ -263,10 +283,10 @@ public class BoatAndHayTests
 					Assert.Contains("loaded scene_060_TractorTransport", h.Play(Feed.Concat(new[] { "wait 2" }).ToArray()));
 					continue;
 				}
-				h.Play("down HookCollider", "move 300 200", "up");
+				h.Play("down HookCollider", "move 300 200");
 				Assert.Equal("0", Label("mc_stack_down"));
-				Assert.DoesNotContain("JumpToScene", h.Play("wait 4.8"));
-				Assert.Contains("loaded scene_060_TractorTransport", h.Play("wait 2"));
+				Assert.DoesNotContain("JumpToScene", h.Play("wait 6"));
+				Assert.Contains("loaded scene_060_TractorTransport", h.Play("move 300 650", "up", "wait 3"));
 			}
 		}
 		using (Harness h = new Harness().Start("scene_050_Crane"))

@@ -173,13 +173,14 @@ public class Crane : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Linear between the hook heights: frame 0 gives posHookUp and frame 27 gives posHookDown.
+	/// Linear between the hook heights: frame 0 gives posHookUp and frame 27 gives posHookDown, on
+	/// screen; the collider goes to the world point of that height.
 	/// </summary>
 	void UpdateColliderFromCraneFrame(float frame)
 	{
-		Vector3 newposition = colliderHook.position;
+		Vector3 newposition = Camera.main.WorldToScreenPoint(colliderHook.position);
 		newposition.y = posHookUp + (posHookDown - posHookUp) * (frame / (lastCraneFrameMovingDown - firstCraneFrameMovingDown));
-		colliderHook.position = newposition;
+		colliderHook.position = Camera.main.ScreenToWorldPoint(newposition);
 	}
 
 	private void OnGlowAnimFinished(TubeEvent ev)
@@ -695,9 +696,9 @@ public class Crane : MonoBehaviour
 			}
 		}
 		
-		// An empty pile leaves after 5 s. Crane actions reset continueTimer, which defers this
-		// while a bale is in transit.
-		if (numHayBalesRemaining == 0)
+		// An empty pile leaves after 5 s. The timer waits while a bale is on the hook or dragged to
+		// the horse, and crane actions reset it.
+		if (numHayBalesRemaining == 0 && currentState == CraneState.CRANE_EMPTY && nextState == CraneState.CRANE_EMPTY)
 		{
 			continueTimer += Time.deltaTime;
 			if (continueTimer > 5.0f)
