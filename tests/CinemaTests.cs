@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
 using ContentService;
 using UnityEngine;
 using Xunit;
@@ -23,14 +26,48 @@ public class CinemaTests : IDisposable
 			File.WriteAllText(Path.Combine(folder, video + ".mp4"), "movie " + video);
 			File.WriteAllText(Path.Combine(folder, video + ".png"), "picture " + video);
 		}
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
+		int port = FreePort();
 		server.Start(port, folder);
 		config = Path.Combine(folder, "crosspromotion.xml");
 		File.WriteAllText(config, "<config><endpoints><endpoint name=\"contentpromotion\">http://127.0.0.1:" + port + "/services/contentpromotionapi</endpoint>"
 			+ "<endpoint name=\"videourls\">http://127.0.0.1:" + port + "/mediaplayer/api/video.json/</endpoint></endpoints></config>");
+	}
+
+	static int FreePort()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		return port;
+	}
+
+	/// <summary>Answers each path from the table on 127.0.0.1, 404 otherwise: for answers the content service stand-in never gives.</summary>
+	static HttpListener Serve(string url, Dictionary<string, string> answers)
+	{
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add(url + "/");
+		listener.Start();
+		new Thread(() =>
+		{
+			try
+			{
+				while (true)
+				{
+					HttpListenerContext c = listener.GetContext();
+					string body;
+					c.Response.StatusCode = answers.TryGetValue(c.Request.Url.AbsolutePath, out body) ? 200 : 404;
+					byte[] bytes = Encoding.UTF8.GetBytes(body ?? "");
+					c.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					c.Response.Close();
+				}
+			}
+			catch (Exception)
+			{
+				// stopped
+			}
+		}) { IsBackground = true }.Start();
+		return listener;
 	}
 
 	public void Dispose()
@@ -89,6 +126,39 @@ public class CinemaTests : IDisposable
 			Assert.Equal("picture trains/loco", File.ReadAllText(Path.Combine(h.Data, "videos", "loco.png")));
 			Assert.False(GameObject.Find("mc_loading"));
 			Assert.Equal(0, (int)Clip("mc_screenbg").curFrame);
+		}
+	}
+
+	/// <summary>A category list that fails and a video info without a preview are skipped; the rest is listed.</summary>
+	[Fact]
+	public void CatalogueSkipsAFailedListAndAnInfoWithoutAPreview()
+	{
+		string url = "http://127.0.0.1:" + FreePort();
+		var lists = new[] { new { Uri = url + "/list/gone", HeaderText = "gone" }, new { Uri = url + "/list/farm", HeaderText = "farm" } };
+		HttpListener service = Serve(url, new Dictionary<string, string>
+		{
+			{ ContentServer.PromotionListPath, JsonSerializer.Serialize(new { PromotionLists = lists }) },
+			{ "/list/farm", "{\"Content\": [{\"Id\": \"bare\"}, {\"Id\": \"cow\"}]}" },
+			{ "/info/bare", "<video id=\"bare\"/>" },
+			{ "/info/cow", "<video id=\"cow\"><preview>" + url + "/cow.png</preview><format type=\"Mp4\" quality=\"High\">" + url + "/cow.mp4</format></video>" },
+			{ "/cow.png", "picture cow" },
+		});
+		string garbled = Path.Combine(folder, "garbled.xml");
+		File.WriteAllText(garbled, "<config><endpoints><endpoint name=\"contentpromotion\">" + url + "/services/contentpromotionapi</endpoint>"
+			+ "<endpoint name=\"videourls\">" + url + "/info</endpoint></endpoints></config>");
+		try
+		{
+			using (Harness h = new Harness().Start("Bootstrap", garbled))
+			{
+				Enter(h);
+				Assert.Equal("512", Row());
+				Assert.Equal(new[] { "cow.png" }, Saved(h));
+				Assert.False(GameObject.Find("mc_loading"));
+			}
+		}
+		finally
+		{
+			service.Close();
 		}
 	}
 

@@ -109,6 +109,11 @@ public class FenlatiaCinema : MonoBehaviour {
 		}
 		
 		var des = Json.Deserialize(wwwload.text) as Dictionary<string, object>;
+		if (des == null || !des.ContainsKey("PromotionLists"))
+		{
+			StartCoroutine(LoaderSequenceOffline());
+			yield break;
+		}
 		var deslist = (List<object>)des["PromotionLists"];
 		
 		List<VideoInfoItem> allvideos = new List<VideoInfoItem>();
@@ -122,6 +127,8 @@ public class FenlatiaCinema : MonoBehaviour {
 				yield return null;
 			
 			var vidlistdata = Json.Deserialize(wwwload.text) as Dictionary<string, object>;
+			if (vidlistdata == null || !vidlistdata.ContainsKey("Content"))
+				continue;
 			var vlist = (List<object>)vidlistdata["Content"];
 			
 			foreach (Dictionary<string, object> ob in vlist)
@@ -172,7 +179,7 @@ public class FenlatiaCinema : MonoBehaviour {
 					
 					if (vi.data.ImagePreviewUrl == null)
 					{
-						retry = true;
+						isLoadingVideoInfoError = true;
 						Debug.LogWarning("Resourceloader returned garbage from: " + vi.dataUrl);
 					}
 				}	

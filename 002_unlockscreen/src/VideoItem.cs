@@ -87,6 +87,7 @@ public class VideoItem : Touchable
 			if (!string.IsNullOrEmpty(www.error)) 
 			{
 				Debug.LogError ("------------ VideoItem  on error occurred> " + www.error);
+				yield break;
 			}
 			
 			Texture2D newTex = new Texture2D(4, 4, TextureFormat.PVRTC_RGBA4, false);
@@ -96,8 +97,14 @@ public class VideoItem : Touchable
 			if (string.IsNullOrEmpty(www.error))
 			{
 				FileStream fsi = new FileStream(fullpath, FileMode.Create);
-				fsi.Write(www.bytes, 0, www.bytes.Length);
-				fsi.Close();
+				try
+				{
+					fsi.Write(www.bytes, 0, www.bytes.Length);
+				}
+				finally
+				{
+					fsi.Close();
+				}
 			}
 		}
 	}
@@ -255,9 +262,21 @@ public class VideoItem : Touchable
 			if (dataStream.isDone && dataStream.error==null)
 			{
 				
-				FileStream fsi = new FileStream(destinationFile, FileMode.Create);
-				fsi.Write(dataStream.bytes, 0, dataStream.bytes.Length);
-				fsi.Close();
+				try
+				{
+					using (FileStream fsi = new FileStream(destinationFile, FileMode.Create))
+					{
+						fsi.Write(dataStream.bytes, 0, dataStream.bytes.Length);
+					}
+				}
+				catch (IOException e)
+				{
+					Debug.LogError("Error saving movie " + e.Message);
+					File.Delete(destinationFile);
+					videoButton.gotoAndStop(3);
+					StartCoroutine(ReturnToUnknownState());
+					yield break;
+				}
 				
 				
 				if (OnVideoDownloaded !=null) OnVideoDownloaded(this);
