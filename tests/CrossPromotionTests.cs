@@ -57,6 +57,16 @@ public class CrossPromotionTests
 			Assert.False(CrossPromotionController.Instance.IsActive);
 			Assert.Equal(0f, GameObject.Find("close_button").transform.lossyScale.x);
 		}
+		using (Harness h = new Harness().Start("Bootstrap"))
+		{
+			h.Play("wait 3");
+			FlashMovieClip left = Clip("mc_tv_holder");
+			Assert.Contains("loaded scene_010_Splash", h.Play("tap mc_tv_button", "wait 3", "tap mc_backarrow", "wait 3"));
+			OpenGate(h);
+			h.Play("tap close_button", "wait 0.5");
+			Assert.Equal("exit", left.curPlayingSequenceName);
+			Assert.Contains(Label("mc_tv_holder"), new[] { "enter", "idle" });
+		}
 	}
 
 	[Fact]

@@ -59,6 +59,14 @@ public class Splash : MonoBehaviour
         if (Main.main) Main.main.mcSceneSelectButton.gameObject.SetActive(false);
     }
 
+    void OnDestroy()
+    {
+        if (CrossPromotionController.Instance)
+        {
+            CrossPromotionController.Instance.OnCrossPromoActivated -= HandleOnCrossPromoActivated;
+        }
+    }
+
     IEnumerator SplashDelay()
     {
         mcSplashAnim.gotoAndStop("enter_first");

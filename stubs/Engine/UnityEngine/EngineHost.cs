@@ -187,6 +187,7 @@ namespace UnityEngine
 		static void Kill(GameObject go)
 		{
 			foreach (Transform child in go.transform.children.ToList()) Kill(child.gameObject);
+			foreach (Component c in go.components.ToList()) Send(c, "OnDestroy");
 			go.destroyed = true;
 			foreach (Component c in go.components) c.destroyed = true;
 			Transform parent = go.transform.parent;
