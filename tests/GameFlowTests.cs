@@ -124,6 +124,10 @@ public class GameFlowTests
 			FlashMovieClip bird = Clip("mc_splash_bird");
 			Assert.Equal("idle", bird.curPlayingSequenceName);
 			Assert.True(bird.isPlaying);
+			Harness.Find<PlayAnimOnClick>("mc_splash_bird").sndClick = null;
+			h.Play("tap mc_splash_bird", "wait 1");
+			Assert.Equal("idle", bird.curPlayingSequenceName);
+			Assert.Equal(0, EngineHost.Exceptions);
 
 			h.Play("tap crosspromotion_button", "tap mc_splash_bird");
 			Assert.Equal("idle", bird.curPlayingSequenceName);

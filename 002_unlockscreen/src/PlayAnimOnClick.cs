@@ -16,7 +16,7 @@ public class PlayAnimOnClick : MonoBehaviour
     void OnAnimDone(TubeEvent ev)
     {
         mc_resume_clip.play(resume_loop_frame, true);
-        if (sndClick.loop) sndClick.Stop();
+        if (sndClick && sndClick.loop) sndClick.Stop();
     }
 
     void Update()
