@@ -125,7 +125,7 @@ public class ButtonTouchEvents : MonoBehaviour
 	{
 		print (" endTouch      _td.accDist :" + _td.accDist);
 		
-		if(_td.accDist < 20)
+		if(_td.accDist < 20 && _td.hitItemName != string.Empty)
 		{
 			gameObject.SendMessageUpwards("ButtonEvents", _td.hitItemName + "_up");
 		}

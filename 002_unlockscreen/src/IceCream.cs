@@ -171,7 +171,7 @@ public class IceCream : MonoBehaviour
 			int numTouches = Utils.GetNumInputPoints();
 		    for (int i = 0; i < numTouches; i++)
 		    {
-				if (Utils.GetInputPointDown(i))
+				if (!isDragging && Utils.GetInputPointDown(i))
 				{
 					Vector2 touch_position = Utils.GetInputPoint(i);
 					Ray r = Camera.main.ScreenPointToRay(touch_position);
