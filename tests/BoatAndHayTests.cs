@@ -140,16 +140,6 @@ public class BoatAndHayTests
 		}
 	}
 
-	/// <summary>Escape in the hay scene goes back to the sailing.</summary>
-	[Fact]
-	public void EscapeInTheHaySceneGoesBackToTheSailing()
-	{
-		using (Harness h = new Harness().Start("scene_040_PickupHay"))
-		{
-			Assert.Contains("loaded scene_030_SailBoat", h.Play("wait 0.5", "key", "wait 2"));
-		}
-	}
-
 	/// <summary>The barn is built bottom then top from the picked items; the crane and the horse then take all 7 bales and the game goes to 060.</summary>
 	[Fact]
 	public void CraneBuildsTheBarnThenHoistsAndFeedsAllBales()

@@ -171,9 +171,12 @@ public class FarmTests
 	[Fact]
 	public void EscapeGoesBackToThePreviousScene()
 	{
-		using (Harness h = new Harness().Start("scene_070_PickupGroceries"))
+		foreach (string[] scenes in new[] { new[] { "scene_040_PickupHay", "scene_030_SailBoat" }, new[] { "scene_070_PickupGroceries", "scene_060_TractorTransport" } })
 		{
-			Assert.Contains("loaded scene_060_TractorTransport", h.Play("wait 1", "key", "wait 3"));
+			using (Harness h = new Harness().Start(scenes[0]))
+			{
+				Assert.Contains("loaded " + scenes[1], h.Play("wait 1", "key", "wait 3"));
+			}
 		}
 	}
 
