@@ -1,6 +1,4 @@
 using System;
-#if !UNITY_METRO
-#endif
 using UnityEngine;
 
 public class PickupHay : MonoBehaviour

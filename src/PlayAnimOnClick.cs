@@ -1,5 +1,3 @@
-#if !UNITY_METRO
-#endif
 using UnityEngine;
 
 public class PlayAnimOnClick : MonoBehaviour

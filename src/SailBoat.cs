@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-#if !UNITY_METRO
-#endif
 using UnityEngine;
 
 public class SailBoat : MonoBehaviour

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-#if !UNITY_METRO
-#endif
 using UnityEngine;
 
 public class Splash : MonoBehaviour
