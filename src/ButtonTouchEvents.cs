@@ -55,7 +55,7 @@ public class ButtonTouchEvents : MonoBehaviour
 		checkTouchInput();
 	}
 	
-	Vector3 toScreenCoord(Vector2 _vec)
+	Vector3 toWorldCoord(Vector2 _vec)
 	{
 		Plane halfPlane = new Plane(new Vector3(0,0,-1), new Vector3(100,100,-1));
         Ray ray = Camera.mainCamera.ScreenPointToRay(_vec);
@@ -70,7 +70,7 @@ public class ButtonTouchEvents : MonoBehaviour
 	{
 		
 		Vector2 pos2d = _td.utilTouch.GetPoint();
-		Vector3 posWorld = toScreenCoord(pos2d);
+		Vector3 posWorld = toWorldCoord(pos2d);
 		
 		Ray ray = Camera.mainCamera.ScreenPointToRay(pos2d);	
 		
@@ -112,7 +112,7 @@ public class ButtonTouchEvents : MonoBehaviour
 		foreach(TouchData _td in touchList)
 		{
 			Vector2 pos2d = _td.utilTouch.GetPoint();
-			Vector3 posWorld = toScreenCoord(pos2d);
+			Vector3 posWorld = toWorldCoord(pos2d);
 			
 			Vector2 dist = new Vector2(posWorld.x - _td.lastPos.x, posWorld.y - _td.lastPos.y);
 			_td.lastPos = new Vector3(posWorld.x, posWorld.y, posWorld.z);

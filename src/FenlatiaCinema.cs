@@ -210,27 +210,27 @@ public class FenlatiaCinema : MonoBehaviour {
 	private void AddMovieToCatalog(VideoInfoItem vii, string urlVideo, string urlPreview)
 	{
 
-		GameObject vii1 = (GameObject)Instantiate(videoItem.gameObject);
+		GameObject itemObject = (GameObject)Instantiate(videoItem.gameObject);
 
-		VideoItem vii2 = vii1.GetComponent<VideoItem>();
+		VideoItem item = itemObject.GetComponent<VideoItem>();
 
-		vii2.gameObject.SetActive(true);
-		vii2.transform.localPosition = Vector3.zero;
+		item.gameObject.SetActive(true);
+		item.transform.localPosition = Vector3.zero;
 		
-		vii2.videoInfo = vii;
-		vii2.videoUrl = urlVideo;
-		vii2.lclFilename = urlVideo.Substring(urlVideo.LastIndexOf("/")+1);
-		vii2.pictureUrl = urlPreview;
-		vii2.lclPreviewFilename = urlPreview.Substring(urlPreview.LastIndexOf("/")+1);
-		vii2.transform.parent = videoItem.transform.parent;
+		item.videoInfo = vii;
+		item.videoUrl = urlVideo;
+		item.lclFilename = urlVideo.Substring(urlVideo.LastIndexOf("/")+1);
+		item.pictureUrl = urlPreview;
+		item.lclPreviewFilename = urlPreview.Substring(urlPreview.LastIndexOf("/")+1);
+		item.transform.parent = videoItem.transform.parent;
       
-		videoPreviewHolder.AddVideoItem(vii2);
+		videoPreviewHolder.AddVideoItem(item);
 
-		vii2.OnPlay += HandleOnPlay;
-		vii2.OnPlayEnd += HandleOnPlayEnd;
-		vii2.OnVideoDownloaded += HandleOnVideoDownloaded;
+		item.OnPlay += HandleOnPlay;
+		item.OnPlayEnd += HandleOnPlayEnd;
+		item.OnVideoDownloaded += HandleOnVideoDownloaded;
 
-		videos.Add (vii2);
+		videos.Add (item);
 	}
 	
 	// Load video list from previously downloaded files
@@ -260,27 +260,27 @@ public class FenlatiaCinema : MonoBehaviour {
 			//looks like a properly downloaded movie.
 			numPresented++;
 
-			GameObject videoItem1 = (GameObject)Instantiate(videoItem.gameObject);
+			GameObject itemObject = (GameObject)Instantiate(videoItem.gameObject);
 
 
-            VideoItem videoItem2 = videoItem1.GetComponent<VideoItem>();
+            VideoItem item = itemObject.GetComponent<VideoItem>();
 
-            videoItem2.gameObject.SetActive(true);
-			videoItem2.transform.localPosition = Vector3.zero;
+            item.gameObject.SetActive(true);
+			item.transform.localPosition = Vector3.zero;
 			
-			videoItem2.videoInfo = null;
-            videoItem2.videoUrl = string.Empty;
-			videoItem2.lclFilename = lclFile;
-            videoItem2.pictureUrl = string.Empty;
-			videoItem2.lclPreviewFilename = lclPreview;
-            videoItem2.transform.parent = videoItem.transform.parent;
+			item.videoInfo = null;
+            item.videoUrl = string.Empty;
+			item.lclFilename = lclFile;
+            item.pictureUrl = string.Empty;
+			item.lclPreviewFilename = lclPreview;
+            item.transform.parent = videoItem.transform.parent;
             
-			videoPreviewHolder.AddVideoItem(videoItem2);
-			videoItem2.OnPlay += HandleOnPlay;
-			videoItem2.OnPlayEnd += HandleOnPlayEnd;
-			videoItem2.OnVideoDownloaded += HandleOnVideoDownloaded;
+			videoPreviewHolder.AddVideoItem(item);
+			item.OnPlay += HandleOnPlay;
+			item.OnPlayEnd += HandleOnPlayEnd;
+			item.OnVideoDownloaded += HandleOnVideoDownloaded;
 			
-			videos.Add (videoItem2);
+			videos.Add (item);
 			
 			yield return null;
 		}

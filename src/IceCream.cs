@@ -200,15 +200,15 @@ public class IceCream : MonoBehaviour
 
 		if (isDragging)
 		{
-			Vector3 screenPosition = Camera.main.ScreenToWorldPoint(dragTouch.GetPoint());
+			Vector3 worldPosition = Camera.main.ScreenToWorldPoint(dragTouch.GetPoint());
 			
-			screenPosition.z = -100;
-			clipGrabbed.gameObject.transform.position = screenPosition; 
+			worldPosition.z = -100;
+			clipGrabbed.gameObject.transform.position = worldPosition; 
 			
 			Vector3 gridPosition = mcAnchors[numScoopsPlaced].position;
-			gridPosition.z = screenPosition.z;
+			gridPosition.z = worldPosition.z;
 			
-			float dist = (gridPosition - screenPosition).magnitude;
+			float dist = (gridPosition - worldPosition).magnitude;
 			// Snaps within 50 units of the next anchor. Its z is -10 per scoop (-10, -20, …), so
 			// later scoops draw in front.
 			if (dist < 50)

@@ -364,10 +364,10 @@ public class SailBoat : MonoBehaviour
         }
         if (isDragging)
         {
-            Vector3 boatPos11 = bodyBoat.gameObject.transform.position;
-            if ((boatPos11 - targetPos).magnitude > 1)
+            Vector3 boatPos = bodyBoat.gameObject.transform.position;
+            if ((boatPos - targetPos).magnitude > 1)
             {
-                Vector3 boatMove = targetPos - boatPos11;
+                Vector3 boatMove = targetPos - boatPos;
                 float boatMovelength = boatMove.magnitude;
                 if (boatMovelength > 5)
                 {

@@ -165,9 +165,9 @@ public class TractorTransport : MonoBehaviour {
 
         if (isButtonDown) {
             Ray ray = Camera.mainCamera.ScreenPointToRay(dragTouch.GetPoint());
-            RaycastHit hit1;
-            if (Physics.Raycast(ray, out hit1)) {
-                if (hit1.collider.name == "mc_tractorside") {
+            RaycastHit hit;
+            if (Physics.Raycast(ray, out hit)) {
+                if (hit.collider.name == "mc_tractorside") {
                     // Activate boost
                     if (isFirstFrame) {
                         mcTractor.play("tractor_fast", true, false);
@@ -176,7 +176,7 @@ public class TractorTransport : MonoBehaviour {
                     }
                     speed_boost = 3;
                 } else if (isFirstFrame) { // Any random click on landscape
-                    FlashMovieClip clip = hit1.collider.GetComponent<FlashMovieClip>();
+                    FlashMovieClip clip = hit.collider.GetComponent<FlashMovieClip>();
                     if (clip) {
                     }
                 }

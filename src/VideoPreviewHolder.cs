@@ -193,12 +193,12 @@ public class VideoPreviewHolder : Touchable
 		{
 			if (targetItem != null)
 			{
-				float targetpos = centerScreenpos.x - targetItem.transform.position.x;
-				speed = targetpos * Time.deltaTime * 400;
+				float diff = centerScreenpos.x - targetItem.transform.position.x;
+				speed = diff * Time.deltaTime * 400;
 				
-				var vel = transform.position;
-				vel += Vector3.right * speed * Time.deltaTime;
-				transform.position = vel;
+				var pos = transform.position;
+				pos += Vector3.right * speed * Time.deltaTime;
+				transform.position = pos;
 			}
 			else {
 				
@@ -214,9 +214,9 @@ public class VideoPreviewHolder : Touchable
 				speed *= (1-Mathf.Clamp01(Time.deltaTime*10));
 				
 				
-				Vector3 vel = transform.position;
-				vel += Vector3.right*speed*Time.deltaTime;
-				transform.position = vel;
+				Vector3 pos = transform.position;
+				pos += Vector3.right*speed*Time.deltaTime;
+				transform.position = pos;
 			}
 		}
 	}

@@ -51,46 +51,46 @@ namespace net.cape.crosspromotion.view.unlockscreen
 
             _answerText.text = currentAnswer + string.Empty;
             answerClicked = false;
-            int tmp = 0;
-            int tmp2 = 0;
-            int tmp3 = 0;
+            int operation = 0;
+            int first = 0;
+            int second = 0;
             string sign = string.Empty;
             string question = string.Empty;
 
             // avoid same question draw
             while (true)
             {
-                tmp = UnityEngine.Random.Range(0, 3);
+                operation = UnityEngine.Random.Range(0, 3);
                 int max = 0;
-                switch (tmp)
+                switch (operation)
                 {
                     case 0:
                         sign = " + ";
-                        tmp2 = UnityEngine.Random.Range(0, 10);
-                        tmp3 = UnityEngine.Random.Range(0, (10 - tmp2));
-                        answer = tmp2 + tmp3;
+                        first = UnityEngine.Random.Range(0, 10);
+                        second = UnityEngine.Random.Range(0, (10 - first));
+                        answer = first + second;
                         break;
                     case 1:
                         sign = " - ";
-                        tmp2 = UnityEngine.Random.Range(0, 10);
-                        tmp3 = UnityEngine.Random.Range(0, tmp2 + 1);
-                        answer = tmp2 - tmp3;
+                        first = UnityEngine.Random.Range(0, 10);
+                        second = UnityEngine.Random.Range(0, first + 1);
+                        answer = first - second;
                         break;
                     case 2:
                         sign = " x ";
-                        tmp2 = UnityEngine.Random.Range(0, 5);
-                        if (tmp2 >= 1) max = 9;
-                        if (tmp2 >= 2) max = 4;
-                        if (tmp2 >= 3) max = 3;
-                        if (tmp2 >= 4) max = 2;
-                        tmp3 = UnityEngine.Random.Range(0, max + 1);
-                        answer = tmp2 * tmp3;
+                        first = UnityEngine.Random.Range(0, 5);
+                        if (first >= 1) max = 9;
+                        if (first >= 2) max = 4;
+                        if (first >= 3) max = 3;
+                        if (first >= 4) max = 2;
+                        second = UnityEngine.Random.Range(0, max + 1);
+                        answer = first * second;
                         break;
                 }
 
                 if (currentAnswer != answer) break;
             }
-            question = tmp2 + sign + tmp3 + " ?";
+            question = first + sign + second + " ?";
 
             _questionText.text = question;
             _acceptingStartTime = Time.time + 3f;
