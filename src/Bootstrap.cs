@@ -33,7 +33,7 @@ public class Bootstrap : MonoBehaviour
 	private void CreateSleepHandler()
 	{
 		GameObject sleeper = new GameObject("sleepHandler");
-		SleepHandler sleepHandler = sleeper.AddComponent<SleepHandler>();
+		sleeper.AddComponent<SleepHandler>();
 	}
 	
 	private void OnCrosspromotionTrackingEvent(string trackingEvent, string value)

@@ -507,7 +507,7 @@ public class Crane : MonoBehaviour
 					// itself. At frame 59 the bale is handed to the boys.
 					if (mcCrane.curFrame >= 47 && !areBoysWorking)
 					{
-						if ((int)mcCrane.curFrame >= lastCraneFrameMovingUp)
+						if (mcCrane.curFrame >= lastCraneFrameMovingUp)
 						{
 							Debug.Log("done2");
 							currentState = nextState;

@@ -136,8 +136,7 @@ public class IceCream : MonoBehaviour
 				// Frame 1383 hides the scene-select button as the outro fades.
 				mcAnim.addFrameCallback(1383, OnOutroFadeOutBegin);
 				confettiChild.Reset();
-				bool confetti = true;
-				confettiChild.gameObject.SetActive(confetti);
+				confettiChild.gameObject.SetActive(true);
 				sndMusicShare.Stop();
 				sndMusicOutro.Play();
 				mcOutroRabbit.play(0);

@@ -152,8 +152,7 @@ public class PickupHay : MonoBehaviour
         Vector3 pos = new Vector3(0, 0, 0);
         if (isDragging)
         {
-            Vector3 worldIntro = dragTouch.GetPoint();
-            pos = Camera.main.ScreenToWorldPoint(worldIntro);
+            pos = Camera.main.ScreenToWorldPoint(dragTouch.GetPoint());
             pos.z = 0;
         }
 

@@ -45,6 +45,6 @@ public class TestStart: MonoBehaviour
 	{
 		GameObject sleeper = new GameObject("sleepHandler");
 
-		SleepHandler sleepHandler = sleeper.AddComponent<SleepHandler>();
+		sleeper.AddComponent<SleepHandler>();
 	}
 }

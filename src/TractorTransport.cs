@@ -142,8 +142,6 @@ public class TractorTransport : MonoBehaviour {
         int numPoints = Utils.GetNumInputPoints();
         for (int i = 0; i < numPoints; ++i) {
             if (Utils.GetInputPointDown(i)) {
-                Vector2 point = Utils.GetInputPoint(i);
-
                 isButtonDown = true;
                 isFirstFrame = true;
                 lastMousePos = Utils.GetInputPoint(i).x;
