@@ -143,7 +143,7 @@ public class Crane : MonoBehaviour
 		else
 		{
 			float percent = (posHookUp - screen_y) / Math.Abs(posHookUp - posHookDown);
-			int frame = (int)(percent * Math.Abs(lastCraneFrameMovingDown - firstCraneFrameMovingDown) + 1);
+			int frame = (int)(percent * Math.Abs(lastCraneFrameMovingDown - firstCraneFrameMovingDown) + firstCraneFrameMovingDown);
 			frame = Math.Max(Math.Min(frame, lastCraneFrameMovingDown), firstCraneFrameMovingDown);
 			return frame;
 		}
@@ -714,7 +714,7 @@ public class Crane : MonoBehaviour
 			horseEatTimer += Time.deltaTime;
 			// The looping second eat never stops playing, so after 1.5 s it exits once the totals
 			// are reached.
-			if ((numHayBalesFedToHorse == 2) && (horseEatTimer > 1.5f) && (numHayBalesCollected + numHayBalesFedToHorse >= numTotalHayBales))
+			if ((numHayBalesFedToHorse == maxHorseBales) && (horseEatTimer > 1.5f) && (numHayBalesCollected + numHayBalesFedToHorse >= numTotalHayBales))
 			{
 				Main.main.SetPermanentMusicObject(sndMusic);
 				Main.main.JumpToScene("scene_060_TractorTransport", null);
