@@ -114,7 +114,7 @@ public class CinemaTests : IDisposable
 		Assert.Equal(0, EngineHost.Exceptions);
 	}
 
-	/// <summary>Job 18: every video of every category becomes one item in a row, its preview saved.</summary>
+	/// <summary>Every video of every category becomes one item in a row, its preview saved.</summary>
 	[Fact]
 	public void CatalogueListsEachVideoInARowWithItsPreview()
 	{
@@ -162,7 +162,7 @@ public class CinemaTests : IDisposable
 		}
 	}
 
-	/// <summary>Job 19: a tap downloads, saves, records and plays the video; a second tap plays the saved file.</summary>
+	/// <summary>A tap downloads, saves, records and plays the video; a second tap plays the saved file.</summary>
 	[Fact]
 	public void TappingAnItemDownloadsSavesRecordsAndPlaysIt()
 	{
@@ -187,7 +187,7 @@ public class CinemaTests : IDisposable
 		}
 	}
 
-	/// <summary>Job 20: a slow drag snaps the nearest item to the centre, a fast swipe moves one on, a moved-away item does not play.</summary>
+	/// <summary>A slow drag snaps the nearest item to the centre, a fast swipe moves one on, a moved-away item does not play.</summary>
 	[Fact]
 	public void DraggingTheRowSnapsTheNearestItemAndCancelsAMovedAwayPlay()
 	{
@@ -210,7 +210,7 @@ public class CinemaTests : IDisposable
 		}
 	}
 
-	/// <summary>Job 21: with the service gone, a new start lists the downloaded video from the saved list and plays it.</summary>
+	/// <summary>With the service gone, a new start lists the downloaded video from the saved list and plays it.</summary>
 	[Fact]
 	public void OfflineCatalogueListsTheDownloadedVideos()
 	{
@@ -227,7 +227,7 @@ public class CinemaTests : IDisposable
 		}
 	}
 
-	/// <summary>Job 22: the version text shows only while five fingers touch.</summary>
+	/// <summary>The version text shows only while five fingers touch.</summary>
 	[Fact]
 	public void FiveFingersShowTheVersion()
 	{
